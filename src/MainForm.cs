@@ -1,0 +1,77 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using GDIUtils;
+
+namespace GDIExplorerUI
+{
+    /// <summary>
+    /// The main window: opens a GDI image, then extracts its files or converts its GDDA tracks,
+    /// each run shown in its progress window.
+    /// </summary>
+    public class MainForm : Form
+    {
+        private readonly Button buttonOpen = new Button { Text = "Open...", AutoSize = true };
+        private readonly Button buttonExtract = new Button { Text = "Extract...", AutoSize = true, Enabled = false };
+        private readonly Button buttonConvert = new Button { Text = "Convert GDDA...", AutoSize = true, Enabled = false };
+        private readonly FormProcessExtraction formExtraction;
+        private readonly FormProcessConvertion formConvertion;
+        private GDIExplorer explorer;
+        private string imagePath;
+
+        public MainForm(string imagePath)
+        {
+            Text = "GDIExplorerUI";
+            ClientSize = new Size(360, 40);
+            FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Fill };
+            panel.Controls.AddRange(new Control[] { buttonOpen, buttonExtract, buttonConvert });
+            Controls.Add(panel);
+            formExtraction = new FormProcessExtraction(this);
+            formConvertion = new FormProcessConvertion(this);
+            buttonOpen.Click += delegate
+            {
+                using (OpenFileDialog dialog = new OpenFileDialog { Filter = "GDI images (*.gdi)|*.gdi" })
+                    if (dialog.ShowDialog(this) == DialogResult.OK)
+                        OpenImage(dialog.FileName);
+            };
+            Shown += delegate
+            {
+                if (imagePath != null)
+                    OpenImage(imagePath);
+            };
+        }
+
+        /// <summary>
+        /// Opens the image and names it in the title, or refuses it with a message box.
+        /// </summary>
+        public void OpenImage(string path)
+        {
+            GDIExplorer opened;
+            try
+            {
+                opened = new GDIExplorer(path);
+            }
+            catch (Exception e)
+            {
+                MessageBoxEx.Show(this, "Cannot open \"" + path + "\":\n" + e.Message, "Error while opening image", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            explorer = opened;
+            imagePath = path;
+            formExtraction.InstallExtractionListeners(explorer);
+            formConvertion.InstallConvertionListeners(explorer);
+            Text = "GDIExplorerUI - " + Path.GetFileName(path);
+            buttonExtract.Enabled = buttonConvert.Enabled = true;
+        }
+
+        /// <summary>
+        /// Asks for an output folder, starting at the image's folder; null when none is chosen.
+        /// </summary>
+        private string AskOutputFolder()
+        {
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog { SelectedPath = Path.GetDirectoryName(Path.GetFullPath(imagePath)) })
+                return dialog.ShowDialog(this) == DialogResult.OK ? dialog.SelectedPath : null;
+        }
+    }
+}
