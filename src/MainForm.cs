@@ -35,6 +35,7 @@ namespace GDIExplorerUI
                     if (dialog.ShowDialog(this) == DialogResult.OK)
                         OpenImage(dialog.FileName);
             };
+            buttonExtract.Click += delegate { RunInto(explorer.Extract); };
             Shown += delegate
             {
                 if (imagePath != null)
@@ -66,12 +67,28 @@ namespace GDIExplorerUI
         }
 
         /// <summary>
-        /// Asks for an output folder, starting at the image's folder; null when none is chosen.
+        /// Asks for an output folder, starting at the image's folder, and starts the run into it;
+        /// a run that can't start is reported with a message box.
         /// </summary>
-        private string AskOutputFolder()
+        private void RunInto(Action<string> run)
         {
             using (FolderBrowserDialog dialog = new FolderBrowserDialog { SelectedPath = Path.GetDirectoryName(Path.GetFullPath(imagePath)) })
-                return dialog.ShowDialog(this) == DialogResult.OK ? dialog.SelectedPath : null;
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                // With their handles made on this thread (closing a dialog destroys its handle), the
+                // progress windows invoke the events that the engine raises on its worker thread
+                // here, after the start event has shown them.
+                IntPtr[] handles = { formExtraction.Handle, formConvertion.Handle };
+                try
+                {
+                    run(dialog.SelectedPath);
+                }
+                catch (Exception e)
+                {
+                    MessageBoxEx.Show(this, e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
         }
     }
 }

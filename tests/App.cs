@@ -44,18 +44,27 @@ namespace GDIExplorerUI.Tests
         }
 
         /// <summary>
-        /// Waits for the message box that the program shows, closes it and returns
+        /// Waits for a message box or a folder dialog, presses its accept button and returns
         /// "caption: text".
         /// </summary>
-        public string CloseMessageBox()
+        public string Accept()
         {
-            Form box = WaitFor(() => OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible)));
+            Form box = WaitFor(() => OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.AcceptButton != null && f.Visible)));
             return OnUI(() =>
             {
-                string text = box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                box.Close();
-                return text;
+                FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                string shown = box.Text + ": " + (text == null ? "" : text.GetValue(box));
+                box.AcceptButton.PerformClick();
+                return shown;
             });
+        }
+
+        /// <summary>
+        /// Clicks the main window's button that shows the given text, as a user does.
+        /// </summary>
+        public void Click(string button)
+        {
+            Main.BeginInvoke(new MethodInvoker(() => Main.Controls[0].Controls.Cast<Button>().First(b => b.Text == button).PerformClick()));
         }
 
         public static string NewFolder()

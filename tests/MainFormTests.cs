@@ -17,7 +17,7 @@ namespace GDIExplorerUI.Tests
             File.WriteAllText(good, "3\n" + Tracks);
             using (App app = new App(bad))
             {
-                Assert.Contains("bad.gdi", app.CloseMessageBox());
+                Assert.Contains("bad.gdi", app.Accept());
                 Assert.Equal("GDIExplorerUI", app.OnUI(() => app.Main.Text));
                 app.OnUI(() => { app.Main.OpenImage(good); return 0; });
                 Assert.Equal("GDIExplorerUI - disc.gdi", app.OnUI(() => app.Main.Text));

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading;
 using GDIUtils.ISO;
 
 namespace GDIUtils
 {
     /// <summary>
-    /// A GD-ROM image in the GDI format: its track list, read when it is opened.
+    /// A GD-ROM image in the GDI format: its track list, read when it is opened, and the runs that
+    /// extract its files and convert its audio tracks, each on a worker thread that raises the
+    /// run's events.
     /// </summary>
     public class GDIExplorer
     {
@@ -55,7 +58,78 @@ namespace GDIUtils
             }
         }
 
-        private class Track
+        /// <summary>
+        /// Lists the files of the image's ISO 9660 file system, whose primary volume descriptor is
+        /// sector 16 of track 3, then writes them under the output folder, in their folders, on a
+        /// worker thread.
+        /// </summary>
+        public void Extract(string outputFolder)
+        {
+            Track track3 = tracks.Find(t => t.Number == 3);
+            if (track3 == null)
+                throw new InvalidDataException("The image has no track 3.");
+            ISO9660Reader reader = new ISO9660Reader(folder, tracks.FindAll(t => t.Type == 4));
+            List<ISO9660File> files;
+            try
+            {
+                files = reader.ListFiles(track3.StartLBA + 16);
+            }
+            catch
+            {
+                reader.Dispose();
+                throw;
+            }
+            new Thread(() =>
+            {
+                using (reader)
+                    try
+                    {
+                        StartExtraction?.Invoke(new GDIExplorerStartProcessEventArgs
+                        {
+                            CurrentSession = 2,
+                            PopupTitle = "Extracting files...",
+                            Input = "Current file: {0}",
+                            Output = "Output folder: {0}",
+                            ShowEndMessageBox = true,
+                            SuccessTitle = "Extraction complete",
+                            SuccessMessage = files.Count + " files were extracted to \"" + outputFolder + "\".",
+                        });
+                        for (int i = 0; i < files.Count; i++)
+                        {
+                            string output = Path.Combine(outputFolder, files[i].Path.Replace('/', Path.DirectorySeparatorChar));
+                            Directory.CreateDirectory(Path.GetDirectoryName(output));
+                            using (FileStream stream = File.Create(output))
+                            {
+                                long position = 0;
+                                do
+                                {
+                                    for (int s = 0; s < 64 && position < files[i].Length; s++)
+                                    {
+                                        int count = (int)Math.Min(2048, files[i].Length - position);
+                                        stream.Write(reader.ReadSector(files[i].LBA + position / 2048), 0, count);
+                                        position += count;
+                                    }
+                                    UpdateExtraction?.Invoke(new GDIExplorerProcessExtractionEventArgs
+                                    {
+                                        File = files[i].Path,
+                                        Output = output,
+                                        Position = position,
+                                        Length = files[i].Length,
+                                        CurrentFileIndex = i + 1,
+                                        TotalFileCount = files.Count,
+                                    });
+                                } while (position < files[i].Length);
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        EndExtraction?.Invoke(this, EventArgs.Empty);
+                    }
+            }) { IsBackground = true }.Start();
+        }
+
+        internal class Track
         {
             public int Number, Type, SectorSize;
             public long StartLBA;
