@@ -36,6 +36,7 @@ namespace GDIExplorerUI
                         OpenImage(dialog.FileName);
             };
             buttonExtract.Click += delegate { RunInto(explorer.Extract); };
+            buttonConvert.Click += delegate { RunInto(explorer.ConvertGDDA); };
             Shown += delegate
             {
                 if (imagePath != null)

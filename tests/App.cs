@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using GDIExplorerUI;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -40,7 +41,10 @@ namespace GDIExplorerUI.Tests
 
         public T OnUI<T>(Func<T> action)
         {
-            return (T)Main.Invoke(action);
+            IAsyncResult call = Main.BeginInvoke(action);
+            if (!call.AsyncWaitHandle.WaitOne(30000))
+                throw new TimeoutException("The window's thread did not answer.");
+            return (T)Main.EndInvoke(call);
         }
 
         /// <summary>
@@ -60,11 +64,14 @@ namespace GDIExplorerUI.Tests
         }
 
         /// <summary>
-        /// Clicks the main window's button that shows the given text, as a user does.
+        /// Clicks the main window's button that shows the given text once it can be clicked, as a
+        /// user does.
         /// </summary>
-        public void Click(string button)
+        public void Click(string text)
         {
-            Main.BeginInvoke(new MethodInvoker(() => Main.Controls[0].Controls.Cast<Button>().First(b => b.Text == button).PerformClick()));
+            Button button = OnUI(() => Main.Controls[0].Controls.Cast<Button>().First(b => b.Text == text));
+            WaitFor(() => OnUI(() => button.CanSelect));
+            Main.BeginInvoke(new MethodInvoker(button.PerformClick));
         }
 
         public static string NewFolder()
@@ -76,8 +83,9 @@ namespace GDIExplorerUI.Tests
 
         public void Dispose()
         {
+            WaitFor(() => OnUI(() => Main.Enabled));
             Main.BeginInvoke(new MethodInvoker(Main.Close));
-            thread.Join();
+            thread.Join(30000);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
+using GDIUtils.Events;
 using GDIUtils.ISO;
 
 namespace GDIUtils
@@ -84,16 +85,7 @@ namespace GDIUtils
                 using (reader)
                     try
                     {
-                        StartExtraction?.Invoke(new GDIExplorerStartProcessEventArgs
-                        {
-                            CurrentSession = 2,
-                            PopupTitle = "Extracting files...",
-                            Input = "Current file: {0}",
-                            Output = "Output folder: {0}",
-                            ShowEndMessageBox = true,
-                            SuccessTitle = "Extraction complete",
-                            SuccessMessage = files.Count + " files were extracted to \"" + outputFolder + "\".",
-                        });
+                        StartExtraction?.Invoke(StartArgs("Extracting files...", "Output folder: {0}", "Extraction complete", files.Count + " files were extracted to \"" + outputFolder + "\"."));
                         for (int i = 0; i < files.Count; i++)
                         {
                             string output = Path.Combine(outputFolder, files[i].Path.Replace('/', Path.DirectorySeparatorChar));
@@ -127,6 +119,80 @@ namespace GDIUtils
                         EndExtraction?.Invoke(this, EventArgs.Empty);
                     }
             }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Writes each audio track as a WAV file in the output folder, on a worker thread. A
+        /// track that fails stops the run, and the end event says why.
+        /// </summary>
+        public void ConvertGDDA(string outputFolder)
+        {
+            List<Track> audio = tracks.FindAll(t => t.Type == 0);
+            new Thread(() =>
+            {
+                Raw2WavEndConvertionEventArgs end = new Raw2WavEndConvertionEventArgs { ExceptionMessage = "" };
+                try
+                {
+                    StartConvert?.Invoke(StartArgs("Converting GDDA...", "Output file: {0}", "Conversion complete", audio.Count + " GDDA tracks were converted to WAV in \"" + outputFolder + "\"."));
+                    for (int i = 0; i < audio.Count; i++)
+                    {
+                        end.Filename = Path.Combine(folder, audio[i].FileName);
+                        string output = Path.Combine(outputFolder, Path.ChangeExtension(Path.GetFileName(audio[i].FileName), ".wav"));
+                        using (FileStream input = File.OpenRead(end.Filename))
+                        using (BinaryWriter writer = new BinaryWriter(File.Create(output)))
+                        {
+                            // 16-bit stereo PCM at 44,100 Hz: the raw bytes follow the header unchanged.
+                            int length = (int)input.Length;
+                            writer.Write("RIFF".ToCharArray());
+                            writer.Write(36 + length);
+                            writer.Write("WAVEfmt ".ToCharArray());
+                            writer.Write(16);
+                            writer.Write((short)1);
+                            writer.Write((short)2);
+                            writer.Write(44100);
+                            writer.Write(176400);
+                            writer.Write((short)4);
+                            writer.Write((short)16);
+                            writer.Write("data".ToCharArray());
+                            writer.Write(length);
+                            byte[] buffer = new byte[2352 * 64];
+                            for (int position = 0, count; (count = input.Read(buffer, 0, buffer.Length)) > 0; )
+                            {
+                                writer.Write(buffer, 0, count);
+                                position += count;
+                                UpdateConvert?.Invoke(new GDIExplorerProcessConvertionEventArgs
+                                {
+                                    File = end.Filename,
+                                    Output = output,
+                                    Position = position,
+                                    Length = length,
+                                    CurrentFileIndex = i + 1,
+                                    TotalFileCount = audio.Count,
+                                });
+                            }
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    end.ExceptionMessage = e.Message;
+                }
+                EndConvert?.Invoke(end);
+            }) { IsBackground = true }.Start();
+        }
+
+        private static GDIExplorerStartProcessEventArgs StartArgs(string title, string output, string successTitle, string successMessage)
+        {
+            return new GDIExplorerStartProcessEventArgs
+            {
+                CurrentSession = 2,
+                PopupTitle = title,
+                Input = "Current file: {0}",
+                Output = output,
+                ShowEndMessageBox = true,
+                SuccessTitle = successTitle,
+                SuccessMessage = successMessage,
+            };
         }
 
         internal class Track
