@@ -100,7 +100,8 @@ namespace GDIExplorerUI
             // Input and Output are format strings that receive the file names as {0}.
             labelCurrentFile.Text = String.Format(_LastStartProcessArgs.Input, args.File);
             labelFileOutput.Text = String.Format(_LastStartProcessArgs.Output, args.Output);
-            labelNum.Text = labelCopy.Text = "";
+            labelCopy.Text = (Total > 0 ? Math.Min(CurrentPos, Total) * 100L / Total : 100) + "%";
+            labelNum.Text = args.CurrentFileIndex + "/" + args.TotalFileCount;
 
             // Maximum is set before Value so a new file's length takes effect first. Value is
             // capped at Length because ProgressBar rejects values above Maximum, e.g. Position

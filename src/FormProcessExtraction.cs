@@ -128,7 +128,8 @@ namespace GDIExplorerUI
             {
             }
 
-            labelNum.Text = labelCopy.Text = "";
+            labelCopy.Text = (length > 0 ? Math.Min(position, length) * 100 / length : 100) + "%";
+            labelNum.Text = args.CurrentFileIndex + "/" + args.TotalFileCount;
 
             // Value must stay within 0..Maximum or the bar throws, so position is clamped to the
             // length. For example, a length of 500 with a position of 620 shows 500.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using GDIUtils.Events;
 using Xunit;
 
@@ -30,6 +31,9 @@ namespace GDIExplorerUI.Tests
                 app.Accept();
                 Assert.Equal("Conversion complete: 2 GDDA tracks were converted to WAV in \"" + folder + "\".", app.Accept());
                 App.WaitFor(() => app.OnUI(() => !FormProcessConvertion.Instance.Visible));
+                string[] shown = app.OnUI(() => FormProcessConvertion.Instance.Controls[0].Controls.Cast<Control>().Select(c => c.Text).ToArray());
+                Assert.Contains("100%", shown);
+                Assert.Contains("2/2", shown);
             }
             foreach (byte[] raw in new[] { Raw, Raw.Take(2352).ToArray() })
             {

@@ -32,6 +32,8 @@ namespace GDIExplorerUI.Tests
                 Assert.Equal("Extracting files...", app.OnUI(() => window.Text));
                 Control[] shown = app.OnUI(() => window.Controls[0].Controls.Cast<Control>().ToArray());
                 Assert.Contains(shown, c => c.Text == "Current file: DATA.BIN");
+                Assert.Contains(shown, c => c.Text == "100%");
+                Assert.Contains(shown, c => c.Text == "2/2");
                 Assert.All(shown.OfType<ProgressBar>(), bar => Assert.True(bar.Maximum > 0 && bar.Value == bar.Maximum));
             }
             Assert.Equal(Readme, File.ReadAllBytes(Path.Combine(folder, "README.TXT")));
