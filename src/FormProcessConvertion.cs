@@ -34,7 +34,7 @@ namespace GDIExplorerUI
             // InvalidCastException.
             _Owner = (Form)owner;
             InitializeComponent();
-            this.Shown += new EventHandler(FormExtractFile_Shown);
+            this.Shown += new EventHandler(FormProcessConvertion_Shown);
         }
 
         protected override void Dispose(bool disposing) {
@@ -48,7 +48,7 @@ namespace GDIExplorerUI
         /// Replays an end event that arrived before the window handle existed, because BeginInvoke
         /// needs a handle. Only the last queued event is kept.
         /// </summary>
-        private void FormExtractFile_Shown(object sender, EventArgs e) {
+        private void FormProcessConvertion_Shown(object sender, EventArgs e) {
             if (this.EventInQueue) {
                 UnloadMeDelegate d = new UnloadMeDelegate(UnloadMe);
                 this.BeginInvoke(d, new object[] { _QueuedFileName, _QueuedErrorMessage });

@@ -61,10 +61,10 @@ namespace GDIExplorerUI
             this._Owner = (MainForm)owner;
 
             InitializeComponent();
-            this.Shown += FormExtractFile_Shown;
+            this.Shown += FormProcessExtraction_Shown;
         }
 
-        void FormExtractFile_Shown(object sender, EventArgs e)
+        void FormProcessExtraction_Shown(object sender, EventArgs e)
         {
             // Posted so the dialog finishes showing before closing for an end event that arrived
             // early.
