@@ -315,17 +315,17 @@ namespace GDIExplorerUI
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = "FormProcessExtraction";
+            this.Name = "FormProcessConvertion";
             this.ShowInTaskbar = false;
             this.Text = "Processing...";
-            this.Load += new System.EventHandler(this.FormProcessExtraction_Load);
+            this.Load += new System.EventHandler(this.FormProcessConvertion_Load);
             this.groupBoxProgress.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }
         #endregion
 
-        private void FormProcessExtraction_Load(object sender, EventArgs e) {
+        private void FormProcessConvertion_Load(object sender, EventArgs e) {
 
         }
     }
