@@ -22,7 +22,7 @@ namespace GDIExplorerUI
 
         #region Shortcuts
         public String LabelCurrentFile { set { labelCurrentFile.Text = value; } }
-        public String LabelFileOuput { set { labelFileOutput.Text = value; } }
+        public String LabelFileOutput { set { labelFileOutput.Text = value; } }
         public String LabelCopy { set { labelCopy.Text = value; } }
         public String LabelNum { set { labelNum.Text = value; } }
         #endregion

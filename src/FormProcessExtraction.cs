@@ -24,7 +24,7 @@ namespace GDIExplorerUI
             }
         }
 
-        public string LabelFileOuput
+        public string LabelFileOutput
         {
             set
             {
