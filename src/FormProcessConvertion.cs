@@ -50,8 +50,7 @@ namespace GDIExplorerUI
         /// </summary>
         private void FormProcessConvertion_Shown(object sender, EventArgs e) {
             if (this.EventInQueue) {
-                UnloadMeDelegate d = new UnloadMeDelegate(UnloadMe);
-                this.BeginInvoke(d, new object[] { _QueuedFileName, _QueuedErrorMessage });
+                this.BeginInvoke(new UnloadMeDelegate(UnloadMe), new object[] { _QueuedFileName, _QueuedErrorMessage });
             }
             EventInQueue = false;
         }
@@ -106,11 +105,11 @@ namespace GDIExplorerUI
             // Maximum is set before Value so a new file's length takes effect first. Value is
             // capped at Length because ProgressBar rejects values above Maximum, e.g. Position
             // 5000 with Length 4096 shows 4096.
-            progressBarExtraction.Maximum = (int)args.Length;
+            progressBarExtraction.Maximum = args.Length;
             if (args.Position >= args.Length) {
-                progressBarExtraction.Value = (int)args.Length;
+                progressBarExtraction.Value = args.Length;
             } else {
-                progressBarExtraction.Value = (int)args.Position;
+                progressBarExtraction.Value = args.Position;
             }
 
             // The overall bar counts files, e.g. CurrentFileIndex 3 of TotalFileCount 10 fills
@@ -135,8 +134,7 @@ namespace GDIExplorerUI
                 EventInQueue = true;
                 return;
             }
-            UnloadMeDelegate d = new UnloadMeDelegate(UnloadMe);
-            this.BeginInvoke(d, new object[] { state.Filename, state.ExceptionMessage });
+            this.BeginInvoke(new UnloadMeDelegate(UnloadMe), new object[] { state.Filename, state.ExceptionMessage });
         }
 
         private void UnloadMe(String FileName, String ErrorMessage) {
