@@ -61,7 +61,7 @@ namespace GDIExplorerUI
             GDIExplorer.EndConvert += new GDIUtils.ISO.GDIExplorerEndConvertHandler(EndProcessInvoker);
         }
 
-        #region Event pre-long position
+        #region Start event
 
         private void StartProcessInvoker(GDIUtils.ISO.GDIExplorerStartProcessEventArgs e) {
             if (this.InvokeRequired) {
@@ -91,7 +91,7 @@ namespace GDIExplorerUI
         }
         #endregion
 
-        #region Event long position
+        #region Update and end events
         private void UpdateValue(GDIUtils.ISO.GDIExplorerProcessConvertionEventArgs args) {
             int CurrentPos = args.Position;
             int Total = args.Length;
